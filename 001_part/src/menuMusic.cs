@@ -3,7 +3,7 @@ using System.Collections;
 using System.IO;
 using System.Linq;
 using System;
-using Launchie;
+using LaunchieLib;
 using TagLib;
 
 /// <summary>

@@ -1,0 +1,22 @@
+// Replacement for the spline package that the game used, not that package: moves its object along
+// a Spline at speed fractions of the length per second.
+using UnityEngine;
+
+public class SplineAnimator : MonoBehaviour
+{
+	public Spline spline;
+	public float speed;
+	public float offSet;
+	public float passedTime;
+	public float sideOffset;
+
+	/// <summary>
+	/// Idle while the spline has under two nodes.
+	/// </summary>
+	void Update()
+	{
+		if (spline == null || spline.nodeCount < 2) return;
+		passedTime += Time.deltaTime * speed;
+		spline.Place(transform, Mathf.Clamp(passedTime + offSet, 0f, 1f), sideOffset);
+	}
+}
