@@ -6,6 +6,7 @@ using LaunchieLib;
 public class LaunchieGUI : MonoBehaviour {
 
   Launchie _l;
+  public string update_url = "https://patches.example/GamePatches";
   string text = null;
   /// <summary>
   /// 1 update found, 2 up to date, 3 downloading, 4 unpacking, 5 finished; OnGUI draws from this.
@@ -34,7 +35,6 @@ public class LaunchieGUI : MonoBehaviour {
 
   void Asyncwork()
   {
-    string update_url = "https://patches.example/GamePatches";
     string current_version = "0.2";
 
     _l = new Launchie();
