@@ -16,16 +16,18 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		Run(args);
+		if (!Engine.ended) Engine.End();
 		// The launcher's worker thread may still wait on the network.
 		Environment.Exit(0);
 		return 0;
 	}
 
 	/// <summary>
-	/// Loads the scene, runs its first frame, then the steps; OnApplicationQuit at the end.
+	/// Starts the engine afresh, loads the scene, runs its first frame, then the steps.
 	/// </summary>
 	public static void Run(params string[] args)
 	{
+		Engine.Reset();
 		Register();
 		int first = args.Length > 0 && !args[0].Contains(":") && !args[0].Contains("=") ? 1 : 0;
 		url = args.Where(a => a.StartsWith("url=")).Select(a => a.Substring(4)).LastOrDefault();
@@ -36,7 +38,6 @@ public static class Program
 			if (Engine.ended) break;
 			Step(step);
 		}
-		if (!Engine.ended) Engine.End();
 	}
 
 	public static void Register()
@@ -99,7 +100,13 @@ public static class Program
 			foreach (string line in Engine.gui) Console.WriteLine(line);
 			return;
 		}
-		Transform t = Engine.objects.Find(o => o.name == name).transform;
+		GameObject found = Engine.objects.Find(o => o.name == name);
+		if (found == null)
+		{
+			Console.WriteLine("no " + name);
+			return;
+		}
+		Transform t = found.transform;
 		MeshRenderer mesh = t.GetComponent<MeshRenderer>();
 		Camera camera = t.GetComponent<Camera>();
 		Console.WriteLine(name + ": position " + t.position + " rotation " + t.eulerAngles + " scale " + t.localScale

@@ -5,8 +5,8 @@ using NAudio.Wave;
 using UnityEngine;
 
 /// <summary>
-/// A temporary game folder, the current folder while it lasts, with the engine started afresh;
-/// the example runs in it and what it prints is kept in Output.
+/// A temporary game folder, the current folder while it lasts; the example runs in it and what it
+/// prints is kept in Output.
 /// </summary>
 public class GameFolder : IDisposable
 {
@@ -19,7 +19,6 @@ public class GameFolder : IDisposable
 	{
 		Directory.SetCurrentDirectory(Path);
 		Console.SetOut(output);
-		Engine.Reset();
 	}
 
 	public string Output { get { return output.ToString(); } }
@@ -40,9 +39,28 @@ public class GameFolder : IDisposable
 		return path.Replace("\\", "/");
 	}
 
+	public string Song(string file, double seconds, string artist, string title)
+	{
+		string path = Song(file, seconds);
+		TagLib.File tagged = TagLib.File.Create(path);
+		TagLib.Tag tag = tagged.GetTag(TagLib.TagTypes.Id3v2, true);
+		tag.Performers = new[] { artist };
+		tag.Title = title;
+		tagged.Save();
+		return path;
+	}
+
 	public void Run(params string[] args)
 	{
 		Program.Run(args);
+	}
+
+	/// <summary>
+	/// Goes on with more steps.
+	/// </summary>
+	public void Then(params string[] steps)
+	{
+		foreach (string step in steps) Program.Step(step);
 	}
 
 	public T Find<T>() where T : Component
@@ -52,6 +70,7 @@ public class GameFolder : IDisposable
 
 	public void Dispose()
 	{
+		if (!Engine.ended) Engine.End();
 		Console.SetOut(console);
 		Directory.SetCurrentDirectory(previous);
 		Directory.Delete(Path, true);

@@ -114,9 +114,6 @@ public class mainMenu : MonoBehaviour
 	
 	private void addSong(string path)
 	{
-		// The path is added before the tag is read.
-		songPaths.Add (path);
-		
 		TagLib.File tagFile = TagLib.File.Create (path);
 		string artist;
 		
@@ -144,6 +141,7 @@ public class mainMenu : MonoBehaviour
 			// A null name makes songWindow show the file name instead.
 			songNames.Add(null);
 		}
+		songPaths.Add (path);
 	}
 	
 	private void songWindow( int id )

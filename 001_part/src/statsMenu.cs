@@ -27,7 +27,7 @@ public class statsMenu : MonoBehaviour {
 		// Missing keys read as 0, so a new profile shows zeros.
 		level = PlayerPrefs.GetFloat("Level");
 		experience = PlayerPrefs.GetFloat("Experience");
-		gamesPlayed = PlayerPrefs.GetFloat("Games Played");
+		gamesPlayed = PlayerPrefs.GetFloat("Starpocalypse Games Played");
 		highScore = PlayerPrefs.GetFloat("Highest Score");
 		highCombo = PlayerPrefs.GetFloat("Largest Combo");
 		totalExp = PlayerPrefs.GetFloat("Total Experience");

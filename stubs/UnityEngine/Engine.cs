@@ -227,6 +227,7 @@ namespace UnityEngine
 		static void Remove(GameObject o)
 		{
 			objects.Remove(o);
+			if (hover == o) hover = hovered = null;
 			foreach (Transform child in o.transform.children.ToArray()) Remove(child.gameObject);
 			if (o.transform.parent != null) o.transform.parent.children.Remove(o.transform);
 		}
