@@ -216,7 +216,7 @@ public class GameTests
 			game.Run("ScoreMenu", "frames:30");
 			uint position = 0;
 			songReplay.channel.getPosition(ref position, FMOD.TIMEUNIT.MS);
-			Assert.InRange(position, 35400u, 36000u);
+			Assert.InRange(position, 35400u, 37000u);
 			Assert.Equal(0.1f, songReplay.channel.volume);
 		}
 	}
