@@ -68,7 +68,10 @@ public static class Program
 			case "mouse": Engine.hover = Engine.pressed = Engine.objects.Find(o => o.name == arg); break;
 			case "key": Input.keyDown = (KeyCode)Enum.Parse(typeof(KeyCode), arg); break;
 			case "fire": Input.mouseDown = true; break;
-			case "axis": Input.axes[arg.Split('=')[0]] = float.Parse(arg.Split('=')[1], CultureInfo.InvariantCulture); return;
+			case "axis":
+				string[] axis = arg.Split('=');
+				Input.axes[axis[0]] = float.Parse(axis[1], CultureInfo.InvariantCulture);
+				return;
 			case "hit": Hit(arg, Engine.objects.Find(o => o.GetComponent<shipTilt>() != null).GetComponent<Collider>()); break;
 			case "shot":
 				Input.mouseDown = true;

@@ -351,8 +351,8 @@ namespace UnityEngine
 					file = path;
 					prefs = new Dictionary<string, string>();
 					if (File.Exists(path))
-						foreach (string line in File.ReadAllLines(path))
-							if (line.IndexOf('=') > 0) prefs[line.Substring(0, line.IndexOf('='))] = line.Substring(line.IndexOf('=') + 1);
+						foreach (string[] pair in File.ReadAllLines(path).Select(line => line.Split(new[] { '=' }, 2)).Where(pair => pair.Length == 2 && pair[0].Length > 0))
+							prefs[pair[0]] = pair[1];
 				}
 				return prefs;
 			}
