@@ -76,7 +76,9 @@ public static class Program
 			case "shot":
 				Input.mouseDown = true;
 				Engine.Frame();
-				Hit(arg, Engine.objects.Last(o => o.tag == "Bullet").GetComponent<Collider>());
+				GameObject shot = Engine.objects.LastOrDefault(o => o.tag == "Bullet");
+				if (shot == null) Console.WriteLine("no bullet");
+				else Hit(arg, shot.GetComponent<Collider>());
 				break;
 			case "show": Show(arg); return;
 			case "url": return;

@@ -43,6 +43,16 @@ public class GameTests
 			Assert.True(game.Find<fireworkHandler>().GetComponent<ParticleSystem>().isPlaying);
 			Assert.True(game.Find<trackColorChanger>().enabled);
 			Assert.False(game.Find<OVRImageEffectBase>().enabled);
+			Assert.DoesNotContain(Engine.objects.Where(o => o.name == "scenery"), o => o.transform.position == Vector3.zero);
+			SplineAnimator[] stars = Engine.objects.Select(o => o.GetComponent<starTriggerHandler>()).Where(h => h != null)
+				.Select(h => h.transform.parent.GetComponent<SplineAnimator>()).OrderBy(a => a.passedTime).ToArray();
+			Transform placed = new GameObject("placed").transform;
+			foreach (SplineAnimator star in stars)
+			{
+				star.spline.Place(placed, star.passedTime, star.sideOffset);
+				Assert.Equal(placed.position, star.transform.position);
+			}
+			Assert.True(stars.Last().transform.position.z > stars.First().transform.position.z + 10f);
 
 			SplineAnimator ship = Named("player").GetComponent<SplineAnimator>();
 			game.Then("frames:120");

@@ -11,12 +11,26 @@ public class SplineAnimator : MonoBehaviour
 	public float sideOffset;
 
 	/// <summary>
+	/// Places its object at once, so a piece whose animator is disabled after its first frame keeps
+	/// that pose.
+	/// </summary>
+	void Start()
+	{
+		Place();
+	}
+
+	/// <summary>
 	/// Idle while the spline has under two nodes.
 	/// </summary>
 	void Update()
 	{
 		if (spline == null || spline.nodeCount < 2) return;
 		passedTime += Time.deltaTime * speed;
-		spline.Place(transform, Mathf.Clamp(passedTime + offSet, 0f, 1f), sideOffset);
+		Place();
+	}
+
+	void Place()
+	{
+		if (spline != null && spline.nodeCount >= 2) spline.Place(transform, Mathf.Clamp(passedTime + offSet, 0f, 1f), sideOffset);
 	}
 }
