@@ -1,7 +1,7 @@
 // Replacement for the FMOD Ex sound engine's C# API, not FMOD itself: only the calls that the game
-// makes. createSound decodes the whole file (.wav with NAudio.Core, .mp3 with NLayer); a channel's
-// position runs with real time while unpaused; getSpectrum is an FFT (NAudio.Dsp) of the samples at
-// the current position. No sound reaches a device.
+// makes. createSound decodes the whole file (.wav with NAudio.Core, .mp3 with NLayer, .ogg with
+// NVorbis); a channel's position runs with real time while unpaused; getSpectrum is an FFT
+// (NAudio.Dsp) of the samples at the current position. No sound reaches a device.
 using System.Collections.Generic;
 using System.Diagnostics;
 using NAudio.Dsp;
@@ -61,6 +61,15 @@ namespace FMOD
 						decoded.rate = samples.WaveFormat.SampleRate;
 						decoded.channels = samples.WaveFormat.Channels;
 						decoded.data = ReadAll(samples.Read);
+					}
+				}
+				else if (name.EndsWith(".ogg", global::System.StringComparison.OrdinalIgnoreCase))
+				{
+					using (NVorbis.VorbisReader ogg = new NVorbis.VorbisReader(name))
+					{
+						decoded.rate = ogg.SampleRate;
+						decoded.channels = ogg.Channels;
+						decoded.data = ReadAll(ogg.ReadSamples);
 					}
 				}
 				if (decoded.rate <= 0 || decoded.channels <= 0) return RESULT.ERR_FORMAT;
