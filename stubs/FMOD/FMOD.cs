@@ -47,30 +47,20 @@ namespace FMOD
 				if (name.EndsWith(".mp3", global::System.StringComparison.OrdinalIgnoreCase))
 				{
 					using (NLayer.MpegFile mp3 = new NLayer.MpegFile(name))
-					{
-						decoded.rate = mp3.SampleRate;
-						decoded.channels = mp3.Channels;
-						decoded.data = ReadAll(mp3.ReadSamples);
-					}
+						decoded = ReadAll(mp3.SampleRate, mp3.Channels, mp3.ReadSamples);
 				}
 				else if (name.EndsWith(".wav", global::System.StringComparison.OrdinalIgnoreCase))
 				{
 					using (WaveFileReader wav = new WaveFileReader(name))
 					{
 						ISampleProvider samples = wav.ToSampleProvider();
-						decoded.rate = samples.WaveFormat.SampleRate;
-						decoded.channels = samples.WaveFormat.Channels;
-						decoded.data = ReadAll(samples.Read);
+						decoded = ReadAll(samples.WaveFormat.SampleRate, samples.WaveFormat.Channels, samples.Read);
 					}
 				}
 				else if (name.EndsWith(".ogg", global::System.StringComparison.OrdinalIgnoreCase))
 				{
 					using (NVorbis.VorbisReader ogg = new NVorbis.VorbisReader(name))
-					{
-						decoded.rate = ogg.SampleRate;
-						decoded.channels = ogg.Channels;
-						decoded.data = ReadAll(ogg.ReadSamples);
-					}
+						decoded = ReadAll(ogg.SampleRate, ogg.Channels, ogg.ReadSamples);
 				}
 				if (decoded.rate <= 0 || decoded.channels <= 0) return RESULT.ERR_FORMAT;
 				sound = decoded;
@@ -82,14 +72,17 @@ namespace FMOD
 			}
 		}
 
-		static float[] ReadAll(global::System.Func<float[], int, int, int> read)
+		/// <summary>
+		/// A sound of all the samples that read gives.
+		/// </summary>
+		static Sound ReadAll(int rate, int channels, global::System.Func<float[], int, int, int> read)
 		{
 			List<float> all = new List<float>();
 			float[] buffer = new float[65536];
 			int n;
 			while ((n = read(buffer, 0, buffer.Length)) > 0)
 				all.AddRange(new global::System.ArraySegment<float>(buffer, 0, n));
-			return all.ToArray();
+			return new Sound { rate = rate, channels = channels, data = all.ToArray() };
 		}
 
 		public RESULT playSound(CHANNELINDEX channelid, Sound sound, bool paused, ref Channel channel)

@@ -10,13 +10,15 @@ public class SplineAnimator : MonoBehaviour
 	public float passedTime;
 	public float sideOffset;
 
+	bool onSpline { get { return spline != null && spline.nodeCount >= 2; } }
+
 	/// <summary>
 	/// Places its object at once, so a piece whose animator is disabled after its first frame keeps
 	/// that pose.
 	/// </summary>
 	void Start()
 	{
-		Place();
+		if (onSpline) Place();
 	}
 
 	/// <summary>
@@ -24,13 +26,13 @@ public class SplineAnimator : MonoBehaviour
 	/// </summary>
 	void Update()
 	{
-		if (spline == null || spline.nodeCount < 2) return;
+		if (!onSpline) return;
 		passedTime += Time.deltaTime * speed;
 		Place();
 	}
 
 	void Place()
 	{
-		if (spline != null && spline.nodeCount >= 2) spline.Place(transform, Mathf.Clamp(passedTime + offSet, 0f, 1f), sideOffset);
+		spline.Place(transform, Mathf.Clamp(passedTime + offSet, 0f, 1f), sideOffset);
 	}
 }
