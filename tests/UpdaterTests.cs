@@ -96,12 +96,26 @@ public class UpdaterTests
 	[Fact]
 	public void UpdateFoundShowsTheReleaseNotesAndDownload()
 	{
-		using (PatchServer server = new PatchServer("0.2 0.3\n"))
+		using (PatchServer server = new PatchServer("0.21 0.4\n0.2 0.3\n"))
 		using (GameFolder game = new GameFolder())
 		{
 			game.Run("Launcher", "url=" + server.Url, "frames:180");
 			Assert.Equal(new[] { "box: There is update: 0.3\nFaster tracks", "button: Download" }, Engine.gui);
 		}
+	}
+
+	[Fact]
+	public void MissingReleaseNotesOrPatchIsLoggedAndQuits()
+	{
+		foreach (string missing in new[] { "release_notes.txt", "patch" })
+			using (PatchServer server = new PatchServer("0.2 0.3\n"))
+			using (GameFolder game = new GameFolder())
+			{
+				File.Delete(server.Root + "/GamePatches/0.2_0.3/" + missing);
+				game.Run("Launcher", "url=" + server.Url, "frames:180", "click:Download", "frames:120");
+				Assert.Contains("(404)", File.ReadAllText("errlog.txt"));
+				Assert.EndsWith("quit" + Environment.NewLine, game.Output);
+			}
 	}
 
 	[Fact]
@@ -125,7 +139,7 @@ public class UpdaterTests
 	}
 
 	[Fact]
-	public void PatchEntryOutsideThePatchFolderStopsTheUnpack()
+	public void PatchOrDeleteEntryOutsideItsFolderIsRefused()
 	{
 		using (PatchServer server = new PatchServer("0.2 0.3\n"))
 		using (GameFolder game = new GameFolder())
@@ -135,6 +149,17 @@ public class UpdaterTests
 			Assert.Contains("Patch entry outside of the patch folder: ../../escaped.txt", File.ReadAllText("errlog.txt"));
 			Assert.False(File.Exists("../escaped.txt"));
 			Assert.Contains("quit", game.Output);
+		}
+		using (PatchServer server = new PatchServer("0.2 0.3\n"))
+		using (GameFolder game = new GameFolder())
+		{
+			string outside = "../" + System.IO.Path.GetFileName(game.Path) + ".txt";
+			File.WriteAllText(outside, "kept");
+			server.Patch("__del", outside);
+			game.Run("Launcher", "url=" + server.Url, "frames:180", "click:Download", "frames:120");
+			Assert.Contains("Delete entry outside of the installation folder: " + outside, File.ReadAllText("errlog.txt"));
+			Assert.True(File.Exists(outside));
+			File.Delete(outside);
 		}
 	}
 }

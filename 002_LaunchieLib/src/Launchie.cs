@@ -83,12 +83,13 @@ namespace LaunchieLib {
 				StreamReader stream = new StreamReader(resp.GetResponseStream());
 				string line;
 				while ((line = stream.ReadLine()) != null) {
-					if (line.Length > _currentVersion.Length && line.Substring(0, _currentVersion.Length) == _currentVersion) {
+					if (line.Length > _currentVersion.Length && line.Substring(0, _currentVersion.Length) == _currentVersion && char.IsWhiteSpace(line[_currentVersion.Length])) {
 						_availableVersion = line.Substring(_currentVersion.Length+1);
 						_check = 1;
+						stream.Close();
 						return true;
 					}
-				} _check = 0;
+				} stream.Close(); _check = 0;
 			} catch (Exception e) {
 				File.WriteAllText("errlog.txt", e.ToString());
 				Application.Quit();
@@ -107,6 +108,12 @@ namespace LaunchieLib {
 						onDownloadProgress();
 				};
 				wc.DownloadDataCompleted += delegate(object sender, DownloadDataCompletedEventArgs e) {
+					if (e.Error != null) {
+						_isDownloading = false;
+						File.WriteAllText("errlog.txt", e.Error.ToString());
+						Application.Quit();
+						return;
+					}
 					_progress = 100;
 					if (onDownloadProgress != null)
 						onDownloadProgress();
@@ -134,6 +141,12 @@ namespace LaunchieLib {
 						onDownloadProgress();
 				};
 				wc.DownloadDataCompleted += delegate(object sender, DownloadDataCompletedEventArgs e) {
+					if (e.Error != null) {
+						_isDownloading = false;
+						File.WriteAllText("errlog.txt", e.Error.ToString());
+						Application.Quit();
+						return;
+					}
 					DirectoryInfo dir = new DirectoryInfo("__patch");
 					if (dir.Exists) {
 						dir.Delete(true);
@@ -219,13 +232,14 @@ namespace LaunchieLib {
 							w = fi.Open(FileMode.CreateNew);
 						else
 							w = fi.Open(FileMode.Truncate);
-						for (long i = 0; i < size; i += 512) {
+						int read;
+						for (long i = 0; i < size; i += read) {
 							byte[] b = new byte[Math.Min(512, size-i)];
-							zipips.InvokeMember("Read", BindingFlags.Public |
+							read = (int)zipips.InvokeMember("Read", BindingFlags.Public |
 							                           BindingFlags.Instance |
 							                           BindingFlags.InvokeMethod,
 							                           null, zips, new object[] { b, 0, b.Length });
-							w.Write(b, 0, b.Length);
+							w.Write(b, 0, read);
 						}
 						w.Close();
 						++progress;
@@ -325,6 +339,8 @@ namespace LaunchieLib {
 				string line;
 				while ((line = i.ReadLine()) != null) {
 					line = line.Replace("\\", _dirsep);
+					if (!IsInsideDirectory(line, Directory.GetCurrentDirectory()))
+						throw new IOException("Delete entry outside of the installation folder: " + line);
 					FileInfo fi = new FileInfo(line);
 					if (fi.Exists) {
 						fi.Delete();
