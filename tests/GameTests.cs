@@ -195,6 +195,21 @@ public class GameTests
 	}
 
 	[Fact]
+	public void ScoreScreenWithoutExperienceStillShowsItsButtons()
+	{
+		foreach (string mode in new[] { "Starpocalypse", "RainbowDash" })
+			using (GameFolder game = Play(mode, 3))
+			{
+				scoreHandler sh = game.Find<scoreHandler>();
+				sh.scorePerSecond = 0f;
+				sh.score = 0f;
+				game.Then("until:ScoreMenu", "fire", "fire", "fire", "fire", "fire", "fire");
+				for (int i = 0; i < 300 && !Engine.gui.Contains("grid: Main Menu | Song Selection | Replay"); i++) game.Then("frames:1");
+				Assert.Contains("grid: Main Menu | Song Selection | Replay", Engine.gui);
+			}
+	}
+
+	[Fact]
 	public void StarpocalypseExperienceMultiplierFollowsTheStarTiers()
 	{
 		using (GameFolder game = Play("Starpocalypse", 3))

@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 using UnityEngine;
 
@@ -13,6 +14,19 @@ public class StartTests
 			Assert.Contains("scene: MainMenu", game.Output);
 			Assert.Equal(1, Application.loadedLevel);
 			Assert.Contains("label: Only Song (0:01 / 0:03)", Engine.gui);
+		}
+	}
+
+	[Fact]
+	public void StartupWithoutAPlayableSongLoadsTheMainMenuQuietly()
+	{
+		using (GameFolder game = new GameFolder())
+		{
+			Directory.CreateDirectory("Music");
+			File.WriteAllText("Music/notes.txt", "not a song");
+			game.Run("Startup", "frames:70", "mouse:quit");
+			Assert.Contains("scene: MainMenu", game.Output);
+			Assert.DoesNotContain("error:", game.Output);
 		}
 	}
 }

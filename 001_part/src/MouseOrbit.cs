@@ -31,7 +31,7 @@ public class mouseOrbit : MonoBehaviour {
 		RaycastHit hit;
 		if(Physics.Linecast(target.position, transform.position, out hit))
 		{
-			distance -= hit.distance;
+			distance = hit.distance;
 		}
 			// Each scroll unit moves 5; the result stays within distanceMin..distanceMax.
 			distance = Mathf.Clamp(distance - Input.GetAxis("Mouse ScrollWheel") * 5f, distanceMin, distanceMax);

@@ -75,8 +75,8 @@ public class frequencyTest : MonoBehaviour {
 	
 	void OnApplicationQuit()
 	{
+		channel.stop();
         sound.release();
 		system.close();
-		channel.stop();
 	}
 }

@@ -181,7 +181,7 @@ public class mainMenu : MonoBehaviour
 					folderPath = folderPath + "/";
 				}
 				
-				ProcessStartInfo pInfo = new ProcessStartInfo("open", "'" + folderPath + "'-R ");
+				ProcessStartInfo pInfo = new ProcessStartInfo("open", "'" + folderPath + "' -R ");
 				pInfo.UseShellExecute = false;
 				Process.Start(pInfo);
 			}

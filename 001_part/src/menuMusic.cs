@@ -73,8 +73,10 @@ public class menuMusic : MonoBehaviour {
 		if (channel != null) {
 			channel.isPlaying (ref playing);
 		}
-		// With an empty folder, Next(0, 0) returns 0 and indexing songPaths fails.
-		if(!playing) {
+		// Without a song to play, the main menu loads at once.
+		if (songPaths.Count == 0) {
+			transform.GetComponent<sendToMenu>().enabled = true;
+		} else if(!playing) {
 			System.Random rand = new System.Random();
 			int randomItem = rand.Next(0, songPaths.Count);
 			startSong(randomItem);		
@@ -85,6 +87,8 @@ public class menuMusic : MonoBehaviour {
 	}
 
 	void Update () {
+		// Without a song no channel was made, and there is nothing to play or fade.
+		if (channel == null) return;
 		channel.getPosition(ref pos, FMOD.TIMEUNIT.MS);
 		channel.isPlaying(ref playing);
 
@@ -112,9 +116,9 @@ public class menuMusic : MonoBehaviour {
 			}
 			channel.setVolume(Mathf.Lerp(.4f,0,(Time.time-now)/4));
 			if ((Time.time-now)/4 >= 1){
+				channel.stop();
 				sound.release();
 				system.close();
-				channel.stop();
 				Destroy(transform.gameObject);
 			}
 		}
@@ -152,9 +156,11 @@ public class menuMusic : MonoBehaviour {
 	}
 
 	void OnApplicationQuit () {
-		sound.release();
+		if (channel != null) {
+			channel.stop();
+			sound.release();
+		}
 		system.close();
-		channel.stop();
 	}
 
 	/// <summary>

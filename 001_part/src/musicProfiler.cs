@@ -152,6 +152,7 @@ public class musicProfiler : MonoBehaviour
 			if (second >= seconds.Count)
 			{
 				sound.release();
+				system.close();
 
 				Screen.lockCursor = false;
 
@@ -384,7 +385,7 @@ public class musicProfiler : MonoBehaviour
 						 nodes.Add (new Vector3 (-0.15f, -0.35f, -0.5f));nodesRotation.Add (new Vector3 (180f, 0f, 0f));
 						 nodes.Add (new Vector3 (0f, -0.75f, 0f));		nodesRotation.Add (new Vector3 (90f, 0f, 0f));
 						 nodes.Add (new Vector3 (0f, -0.15f, 0.85f));	nodesRotation.Add (new Vector3 (0f, 0f, 0f)); nodesRemaining = 6; usedTracks.Add(12);
-							break;
+							return;
 				case 13: int direction = rand.Next (0, 2);	if (direction == 0) // right
 							{
 								nodes.Add (new Vector3 (0f, -0.25f, 0.75f));	nodesRotation.Add (new Vector3 (0f, 0f, -45f));
@@ -404,7 +405,7 @@ public class musicProfiler : MonoBehaviour
 								nodes.Add (new Vector3 (0f, 0f, 1f));			nodesRotation.Add (new Vector3 (0f, 0f, 0f));
 							}
 							nodesRemaining = 6; usedTracks.Add(13);
-							break;
+							return;
 				default:  print ("Seed out of range."); break;
 			}
 
@@ -670,5 +671,6 @@ public class musicProfiler : MonoBehaviour
 	{
 		sound.release();
 		channel.stop();
+		system.close();
 	}
 }

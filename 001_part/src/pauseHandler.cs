@@ -123,8 +123,8 @@ public class pauseHandler : MonoBehaviour
 	{
 		// Releases the sound and closes the FMOD system owned by musicProfiler before leaving the
 		// scene.
+		mp.channel.stop();
 		mp.sound.release();
 		mp.system.close();
-		mp.channel.stop();
 	}
 }

@@ -280,7 +280,7 @@ public class scoreMenu : MonoBehaviour
 					// Only one figure counts per frame. Lerp clamps t at 1, so each value lands
 					// exactly on its target, and resetting now gives the next figure a fresh
 					// 2-second run (shorter once speed has risen). A target of 0 is already equal
-					// and is skipped.
+					// and is skipped; experience comes last and ends the count-up even at 0.
 					if (score != maxScore)
 					{
 						score = Mathf.Lerp(0, maxScore, (Time.time - now) / 2f * speed);
@@ -331,20 +331,21 @@ public class scoreMenu : MonoBehaviour
 							now = Time.time;
 						}
 					}
-					else if (experience != maxExperience)
+					else
 					{
 						maxExperience = Mathf.Lerp(0, experience, (Time.time - now) / 2f * speed);
 						// offsetExp removes the experience already used by animated level-ups, and
 						// currentExperience is cleared after the first one. This keeps the bar in
-						// step with the levels Start saved. At most one level-up happens per
-						// frame.
+						// step with the levels Start saved. What passes a level carries over, and
+						// one frame may pass several levels.
 						tempExperience = maxExperience - offsetExp + currentExperience;
-						if (tempExperience >= nextLevel * 1000)
+						while (tempExperience >= nextLevel * 1000)
 						{
+							tempExperience -= nextLevel * 1000;
 							currentLevel += 1;
 							nextLevel += 1;
 							levelsGained += 1;
-							offsetExp = maxExperience;
+							offsetExp = maxExperience - tempExperience;
 							currentExperience = 0;
 						}
 						// Reaching the experience target ends the animation and reveals the
@@ -413,16 +414,17 @@ public class scoreMenu : MonoBehaviour
 							now = Time.time;
 						}
 					}
-					else if (experience != maxExperience)
+					else
 					{
 						maxExperience = Mathf.Lerp(0, experience, (Time.time - now) / 2f * speed);
 						tempExperience = maxExperience - offsetExp + currentExperience;
-						if (tempExperience >= nextLevel * 1000)
+						while (tempExperience >= nextLevel * 1000)
 						{
+							tempExperience -= nextLevel * 1000;
 							currentLevel += 1;
 							nextLevel += 1;
 							levelsGained += 1;
-							offsetExp = maxExperience;
+							offsetExp = maxExperience - tempExperience;
 							currentExperience = 0;
 						}
 						if (experience == maxExperience)

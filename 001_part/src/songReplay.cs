@@ -30,5 +30,6 @@ public class songReplay : MonoBehaviour
 	void OnApplicationQuit()
 	{
 		channel.stop();
+		system.close();
 	}
 }
