@@ -22,6 +22,17 @@ public class GameTests
 		return game;
 	}
 
+	const string ScoreButtons = "grid: Main Menu | Song Selection | Replay";
+
+	/// <summary>
+	/// Runs on to the score screen, clicking to speed its count-up, until its buttons show.
+	/// </summary>
+	static void ScoreScreen(GameFolder game)
+	{
+		game.Then("until:ScoreMenu", "fire", "fire", "fire", "fire", "fire", "fire");
+		for (int i = 0; i < 600 && !Engine.gui.Contains(ScoreButtons); i++) game.Then("frames:1");
+	}
+
 	static GameObject Named(string name)
 	{
 		return Engine.objects.Find(o => o.name == name);
@@ -178,8 +189,7 @@ public class GameTests
 			sh.score = 200000;
 			sh.highestCombo = 7;
 			sh.blueCollected = 4;
-			game.Then("until:ScoreMenu", "fire", "fire", "fire", "fire", "fire", "fire");
-			for (int i = 0; i < 600 && !Engine.gui.Contains("grid: Main Menu | Song Selection | Replay"); i++) game.Then("frames:1");
+			ScoreScreen(game);
 			Assert.Equal("label: 200,000", Engine.gui[Engine.gui.IndexOf("label: score") + 1]);
 			Assert.Equal("label: 4", Engine.gui[Engine.gui.IndexOf("label: blue collected") + 1]);
 			Assert.Equal(3f, PlayerPrefs.GetFloat("Level"));
@@ -203,9 +213,8 @@ public class GameTests
 				scoreHandler sh = game.Find<scoreHandler>();
 				sh.scorePerSecond = 0f;
 				sh.score = 0f;
-				game.Then("until:ScoreMenu", "fire", "fire", "fire", "fire", "fire", "fire");
-				for (int i = 0; i < 300 && !Engine.gui.Contains("grid: Main Menu | Song Selection | Replay"); i++) game.Then("frames:1");
-				Assert.Contains("grid: Main Menu | Song Selection | Replay", Engine.gui);
+				ScoreScreen(game);
+				Assert.Contains(ScoreButtons, Engine.gui);
 			}
 	}
 
