@@ -5,7 +5,7 @@ using LaunchieLib;
 
 public class LaunchieGUI : MonoBehaviour {
 
-  Launchie _l;
+  Launchie _launchie;
   public string update_url = "https://patches.example/GamePatches";
   string text = null;
   /// <summary>
@@ -37,15 +37,15 @@ public class LaunchieGUI : MonoBehaviour {
   {
     string current_version = "0.2";
 
-    _l = new Launchie();
-    _l.Setup(update_url, current_version);
+    _launchie = new Launchie();
+    _launchie.Setup(update_url, current_version);
 
-    if (_l.Check())
+    if (_launchie.Check())
     {
       guistate = 1;
-      text = "There is update: " + _l.avaliableVersion;
-      _l.onDownloadDone += DownloadReleaseNotesDone;
-      _l.DownloadReleaseNotes();
+      text = "There is update: " + _launchie.avaliableVersion;
+      _launchie.onDownloadDone += DownloadReleaseNotesDone;
+      _launchie.DownloadReleaseNotes();
     }
     else
     {
@@ -56,7 +56,7 @@ public class LaunchieGUI : MonoBehaviour {
   }
 
   private void DownloadReleaseNotesDone () {
-    text = "There is update: " + _l.avaliableVersion + "\n" + _l.release_notes;
+    text = "There is update: " + _launchie.avaliableVersion + "\n" + _launchie.release_notes;
   }
 
   private void DownloadPatch () {
@@ -65,13 +65,13 @@ public class LaunchieGUI : MonoBehaviour {
     {
       // onDownloadDone is shared, so the release-notes handler must go first or it would also fire
       // when the patch finishes.
-      _l.onDownloadDone -= DownloadReleaseNotesDone;
-      _l.onDownloadProgress += DownloadPatchProgress;
-      _l.onDownloadDone += DownloadPatchDone;
+      _launchie.onDownloadDone -= DownloadReleaseNotesDone;
+      _launchie.onDownloadProgress += DownloadPatchProgress;
+      _launchie.onDownloadDone += DownloadPatchDone;
 
       guistate = 3;
-      text = "Downloading " + _l.avaliableVersion + "\n" + _l.release_notes;
-      _l.Download();
+      text = "Downloading " + _launchie.avaliableVersion + "\n" + _launchie.release_notes;
+      _launchie.Download();
     }
   }
 
@@ -79,27 +79,27 @@ public class LaunchieGUI : MonoBehaviour {
   {
     // Max only raises the value, so it must be reset for the unpacking bar to start at zero.
     download_progress = 0;
-    _l.onExtractProgress += ExtractProgress;
-    _l.onExtractDone += ExtractDone;
+    _launchie.onExtractProgress += ExtractProgress;
+    _launchie.onExtractDone += ExtractDone;
 
     guistate = 4;
-    text = "Unpacking " + _l.avaliableVersion + "\n" + _l.release_notes;
-    _l.Extract();
+    text = "Unpacking " + _launchie.avaliableVersion + "\n" + _launchie.release_notes;
+    _launchie.Extract();
   }
 
   private void DownloadPatchProgress()
   {
-    download_progress = Mathf.Max(_l.progress, download_progress);
+    download_progress = Mathf.Max(_launchie.progress, download_progress);
   }
 
   private void ExtractProgress()
   {
-    download_progress = Mathf.Max(_l.progress, download_progress);
+    download_progress = Mathf.Max(_launchie.progress, download_progress);
   }
 
   private void ExtractDone () {
 
-    _l.Finish();
+    _launchie.Finish();
 
     guistate = 5;
     text = "Download complete!\nPlease restart game.";
@@ -123,7 +123,7 @@ public class LaunchieGUI : MonoBehaviour {
     }
     else if (guistate == 3 || guistate == 4)
     {
-      GUI.Box (new Rect(x+50,y+150,(width/3*2)*1,30), string.Empty);
+      GUI.Box (new Rect(x+50,y+150,width/3*2,30), string.Empty);
       // Progress runs 0 to 100 over 200 pixels; at 40 the fill is 80 pixels wide.
       GUI.Box (new Rect(x+50,y+150,(width/3*2)*download_progress/100,30), string.Empty);
     }

@@ -77,7 +77,6 @@ namespace LaunchieLib {
 		}
 		public bool ForceCheck() {
 			try {
-				WebClient wc = new WebClient();
 				WebRequest req = WebRequest.Create(new Uri(_url+"/versions.txt"));
 				WebResponse resp = req.GetResponse();
 				StreamReader stream = new StreamReader(resp.GetResponseStream());
@@ -185,11 +184,10 @@ namespace LaunchieLib {
 				byte[] dll = new byte[stream.Length];
 				stream.Read(dll, 0, (int)stream.Length);
 				stream.Dispose();
-				Assembly a = Assembly.Load(dll);
+				Assembly zipLib = Assembly.Load(dll);
 
-				Type zipconstants = a.GetType("ICSharpCode.SharpZipLib.Zip.ZipConstants");
-				Type zipips = a.GetType("ICSharpCode.SharpZipLib.Zip.ZipInputStream");
-				Type zipentry = a.GetType("ICSharpCode.SharpZipLib.Zip.ZipEntry");
+				Type zipips = zipLib.GetType("ICSharpCode.SharpZipLib.Zip.ZipInputStream");
+				Type zipentry = zipLib.GetType("ICSharpCode.SharpZipLib.Zip.ZipEntry");
 				FileStream fs = File.Open("__patch"+_dirsep+"patch", FileMode.Open);
 				object zips = zipips.InvokeMember(null, BindingFlags.CreateInstance |
 				                                  BindingFlags.Instance |
@@ -335,9 +333,9 @@ namespace LaunchieLib {
 		public void HandleDelFile() {
 			FileInfo file = new FileInfo("__del");
 			if (file.Exists) {
-				StreamReader i = new StreamReader(file.OpenRead());
+				StreamReader reader = new StreamReader(file.OpenRead());
 				string line;
-				while ((line = i.ReadLine()) != null) {
+				while ((line = reader.ReadLine()) != null) {
 					line = line.Replace("\\", _dirsep);
 					if (!IsInsideDirectory(line, Directory.GetCurrentDirectory()))
 						throw new IOException("Delete entry outside of the installation folder: " + line);
@@ -355,14 +353,14 @@ namespace LaunchieLib {
 						}
 					}
 				}
-				i.Close();
+				reader.Close();
 				file.Delete();
 			}
 		}
 		
 		private void MergeRecursive(string dir) {
-			DirectoryInfo __patch = new DirectoryInfo(dir);
-			foreach (DirectoryInfo d in __patch.GetDirectories()) {
+			DirectoryInfo source = new DirectoryInfo(dir);
+			foreach (DirectoryInfo d in source.GetDirectories()) {
 				DirectoryInfo destdir = new DirectoryInfo(d.FullName.Replace("__patch", ""));
 				if (!destdir.Exists) {
 					destdir.Create();
@@ -372,7 +370,7 @@ namespace LaunchieLib {
 				
 				MergeRecursive(d.FullName);
 			}
-			foreach (FileInfo f in __patch.GetFiles()) {
+			foreach (FileInfo f in source.GetFiles()) {
 				f.CopyTo(f.FullName.Replace("__patch", ""), true);
 				f.Delete();
 				while (f.Exists)
