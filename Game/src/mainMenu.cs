@@ -27,7 +27,7 @@ public class mainMenu : MonoBehaviour
 	private int menu;
 	private bool loadingGame;
 	private bool playing;
-	private string[] bStrings = { "Main Menu", "Open Music Folder", "Refresh" };
+	private string[] buttonLabels = { "Main Menu", "Open Music Folder", "Refresh" };
 	private string error, error2;
 	
 	// Use this for initialization
@@ -150,7 +150,7 @@ public class mainMenu : MonoBehaviour
 		// -1 leaves no grid button selected, so an action fires only on the frame it is clicked.
 		int selection = -1;
 		
-		selection = GUILayout.SelectionGrid(selection, bStrings, 3);
+		selection = GUILayout.SelectionGrid(selection, buttonLabels, 3);
 		
 		if( selection == 0 )
 		{
@@ -191,8 +191,6 @@ public class mainMenu : MonoBehaviour
 		else if( selection == 2 )
 		{
 			// New empty lists come before the rescan so songs already listed are not added twice.
-			songPaths = null;
-			songNames = null;
 			songPaths = new ArrayList();
 			songNames = new ArrayList();
 			// SendMessage fails unless a component on this object has refresh.
@@ -203,11 +201,11 @@ public class mainMenu : MonoBehaviour
 		scrollPosition = GUILayout.BeginScrollView(scrollPosition);
 		
 		// i tracks the position in songNames so songPaths[i] is the matching file.
-		foreach(string path in songNames)
+		foreach(string songName in songNames)
 		{
-			if (path != null )
+			if (songName != null )
 			{
-				if (GUILayout.Button(path))
+				if (GUILayout.Button(songName))
 				{
 					PlayerPrefs.SetString("Song Path", songPaths[i].ToString());
 					menu = 1;

@@ -58,11 +58,11 @@ public class menuMusic : MonoBehaviour {
 		print (path);
 		if (Directory.Exists(path)) {
 			var allowedExtensions = new[] {".MP3", ".WAV", ".OGG", ".M4A", ".WMA", ".FLAC"}; // Allowed file extensions
-			string[] fichEntrada = Directory.GetFiles(path);
-			foreach (string _song in fichEntrada) {
+			string[] files = Directory.GetFiles(path);
+			foreach (string file in files) {
 				// Extension check ignores case, so ".mp3" and ".MP3" both pass.
-				if (allowedExtensions.Contains(Path.GetExtension(_song), StringComparer.OrdinalIgnoreCase)) { // Check if file extension is valid.
-					string normalizedPath = _song.Replace(@"\", @"/");
+				if (allowedExtensions.Contains(Path.GetExtension(file), StringComparer.OrdinalIgnoreCase)) { // Check if file extension is valid.
+					string normalizedPath = file.Replace(@"\", @"/");
 					songPaths.Add(normalizedPath);
 				}
 			}
@@ -93,7 +93,7 @@ public class menuMusic : MonoBehaviour {
 		channel.isPlaying(ref playing);
 
 		if(createNews){
-			CreateNews2();
+			SpawnNews();
 			createNews = false;
 		}
 
@@ -136,9 +136,9 @@ public class menuMusic : MonoBehaviour {
 	}
 	
 	void startSong(int id) {
-		string direct = songPaths[id].ToString();
+		string songPath = songPaths[id].ToString();
 		
-		system.createSound(direct, FMOD.MODE.SOFTWARE, ref sound);
+		system.createSound(songPath, FMOD.MODE.SOFTWARE, ref sound);
 		sound.setMode(FMOD.MODE.LOOP_OFF);
 
 		// Started paused so volume can be set before any sound is heard.
@@ -182,7 +182,7 @@ public class menuMusic : MonoBehaviour {
 		if (artist != null && file.Tag.Title != null) {
 			currentSong = artist + " - " + file.Tag.Title;
 		} else {
-			currentSong = Path.GetFileNameWithoutExtension(path.ToString());
+			currentSong = Path.GetFileNameWithoutExtension(path);
 		}
 
 		// Relies on startSong having set length for this song first.
@@ -198,8 +198,8 @@ public class menuMusic : MonoBehaviour {
 		createNews = true;
 	}
 
-	void CreateNews2 () {
+	void SpawnNews () {
 		Transform newsArea = Instantiate (newsPrefab,newsPrefab.position,newsPrefab.rotation) as Transform;
-		newsArea.transform.parent = transform;
+		newsArea.parent = transform;
 	}
 }

@@ -12,10 +12,10 @@ public class scoreMenu : MonoBehaviour
 	ArrayList redStarTiers;
 	Rect windowRect;
 	Vector2 scrollPosition;
-	string[] bStrings = new string[] { "Main Menu", "Song Selection", "Replay" };
+	string[] buttonLabels = new string[] { "Main Menu", "Song Selection", "Replay" };
 	string mode;
 	float speed = 1f;
-	float wi;
+	float valueWidth;
 	float score;
 	float maxScore;
 	float combo;
@@ -30,9 +30,9 @@ public class scoreMenu : MonoBehaviour
 	float totalRed;
 	float now;
 	float expMultiplier;
-	float maxExpMultiplier;
+	float shownExpMultiplier;
 	float experience;
-	float maxExperience;
+	float shownExperience;
 	float currentExperience;
 	float tempExperience;
 	float currentLevel;
@@ -40,11 +40,11 @@ public class scoreMenu : MonoBehaviour
 	float levelsGained;
 	float offsetExp;
 	float purpleCollected;
-	float maxPurple;
+	float shownPurple;
 	float blueCollected;
-	float maxBlue;
+	float shownBlue;
 	float greenCollected;
-	float maxGreen;
+	float shownGreen;
 	public GUIStyle expFill;
 	public GUIStyle expEmpty;
 	public GUIStyle levelMark;
@@ -200,14 +200,14 @@ public class scoreMenu : MonoBehaviour
 			// Leaving level n needs (n+1)*1000 experience. For example, at level 2 with 2500
 			// stored and 1000 earned, the total is 3500. That is at least 3000, so the player
 			// reaches level 3 with 500 left, and level 4 needs 4000.
-			float temp = experience + currentExperience;
-			float al = currentLevel;
-			float nl = nextLevel;
-			while (temp >= nl * 1000)
+			float savedExperience = experience + currentExperience;
+			float savedLevel = currentLevel;
+			float savedNextLevel = nextLevel;
+			while (savedExperience >= savedNextLevel * 1000)
 			{
-				temp -= nl * 1000;
-				al += 1;
-				nl += 1;
+				savedExperience -= savedNextLevel * 1000;
+				savedLevel += 1;
+				savedNextLevel += 1;
 			}
 			// Missing PlayerPrefs keys read as 0, so a first run starts from level 0 with zero
 			// totals.
@@ -215,18 +215,18 @@ public class scoreMenu : MonoBehaviour
 			float totalScore = PlayerPrefs.GetFloat("Total Score") + maxScore;
 			// Upgrade points grow by the same amount as experience earned.
 			float upgradePoints = PlayerPrefs.GetFloat("Upgrade Points") + experience;
-			PlayerPrefs.SetFloat("Level", al);
-			PlayerPrefs.SetFloat("Experience", temp);
+			PlayerPrefs.SetFloat("Level", savedLevel);
+			PlayerPrefs.SetFloat("Experience", savedExperience);
 			PlayerPrefs.SetFloat("Total Experience", totalExperience);
 			PlayerPrefs.SetFloat("Total Score", totalScore);
 			PlayerPrefs.SetFloat("Upgrade Points", upgradePoints);
 			if (mode == "Starpocalypse")
 				{
-					float sgp = PlayerPrefs.GetFloat("Starpocalypse Games Played") + 1;
+					float gamesPlayed = PlayerPrefs.GetFloat("Starpocalypse Games Played") + 1;
 					float totalGC = PlayerPrefs.GetFloat("Total Gold StarsC") + maxGoldStarC;
 					float totalGM = PlayerPrefs.GetFloat("Total Gold StarsM") + maxGoldStarM;
 					float totalRC = PlayerPrefs.GetFloat("Total Red StarsC") + maxRedStarC;
-					PlayerPrefs.SetFloat("Starpocalypse Games Played", sgp);
+					PlayerPrefs.SetFloat("Starpocalypse Games Played", gamesPlayed);
 					PlayerPrefs.SetFloat("Total Gold StarsC", totalGC);
 					PlayerPrefs.SetFloat("Total Gold StarsM", totalGM);
 					PlayerPrefs.SetFloat("Total Red StarsC", totalRC);
@@ -272,7 +272,7 @@ public class scoreMenu : MonoBehaviour
 		float w = Mathf.Clamp(Screen.width * 0.75f, 500, 1000);
 		float h = Mathf.Clamp(Screen.height * 0.75f, 400, 800);
 		windowRect = new Rect(Screen.width / 2 - w / 2, Screen.height / 2 - h / 2, w, h);
-		wi = windowRect.width / 2 - 20;
+		valueWidth = windowRect.width / 2 - 20;
 		if (!isDone)
 		{
 			if (mode == "Starpocalypse")
@@ -321,36 +321,34 @@ public class scoreMenu : MonoBehaviour
 							now = Time.time;
 						}
 					}
-					else if (expMultiplier != maxExpMultiplier)
+					else if (expMultiplier != shownExpMultiplier)
 					{
-						// Here maxExpMultiplier is the displayed value counting up toward
-						// expMultiplier, which is the reverse of the other names.
-						maxExpMultiplier = Mathf.Lerp(0, expMultiplier, (Time.time - now) / 2f * speed);
-						if (expMultiplier == maxExpMultiplier)
+						shownExpMultiplier = Mathf.Lerp(0, expMultiplier, (Time.time - now) / 2f * speed);
+						if (expMultiplier == shownExpMultiplier)
 						{
 							now = Time.time;
 						}
 					}
 					else
 					{
-						maxExperience = Mathf.Lerp(0, experience, (Time.time - now) / 2f * speed);
+						shownExperience = Mathf.Lerp(0, experience, (Time.time - now) / 2f * speed);
 						// offsetExp removes the experience already used by animated level-ups, and
 						// currentExperience is cleared after the first one. This keeps the bar in
 						// step with the levels Start saved. What passes a level carries over, and
 						// one frame may pass several levels.
-						tempExperience = maxExperience - offsetExp + currentExperience;
+						tempExperience = shownExperience - offsetExp + currentExperience;
 						while (tempExperience >= nextLevel * 1000)
 						{
 							tempExperience -= nextLevel * 1000;
 							currentLevel += 1;
 							nextLevel += 1;
 							levelsGained += 1;
-							offsetExp = maxExperience - tempExperience;
+							offsetExp = shownExperience - tempExperience;
 							currentExperience = 0;
 						}
 						// Reaching the experience target ends the animation and reveals the
 						// navigation buttons.
-						if (experience == maxExperience)
+						if (experience == shownExperience)
 						{
 							isDone = true;
 						}
@@ -390,44 +388,44 @@ public class scoreMenu : MonoBehaviour
 							now = Time.time;
 						}
 					}
-					else if (maxPurple != purpleCollected)
+					else if (shownPurple != purpleCollected)
 					{
-						maxPurple = Mathf.Lerp(0, purpleCollected, (Time.time - now) / 2f * speed);
-						if (maxPurple == purpleCollected)
+						shownPurple = Mathf.Lerp(0, purpleCollected, (Time.time - now) / 2f * speed);
+						if (shownPurple == purpleCollected)
 						{
 							now = Time.time;
 						}
 					}
-					else if (maxBlue != blueCollected)
+					else if (shownBlue != blueCollected)
 					{
-						maxBlue = Mathf.Lerp(0, blueCollected, (Time.time - now) / 2f * speed);
-						if (maxBlue == blueCollected)
+						shownBlue = Mathf.Lerp(0, blueCollected, (Time.time - now) / 2f * speed);
+						if (shownBlue == blueCollected)
 						{
 							now = Time.time;
 						}
 					}
-					else if (maxGreen != greenCollected)
+					else if (shownGreen != greenCollected)
 					{
-						maxGreen = Mathf.Lerp(0, greenCollected, (Time.time - now) / 2f * speed);
-						if (maxGreen == greenCollected)
+						shownGreen = Mathf.Lerp(0, greenCollected, (Time.time - now) / 2f * speed);
+						if (shownGreen == greenCollected)
 						{
 							now = Time.time;
 						}
 					}
 					else
 					{
-						maxExperience = Mathf.Lerp(0, experience, (Time.time - now) / 2f * speed);
-						tempExperience = maxExperience - offsetExp + currentExperience;
+						shownExperience = Mathf.Lerp(0, experience, (Time.time - now) / 2f * speed);
+						tempExperience = shownExperience - offsetExp + currentExperience;
 						while (tempExperience >= nextLevel * 1000)
 						{
 							tempExperience -= nextLevel * 1000;
 							currentLevel += 1;
 							nextLevel += 1;
 							levelsGained += 1;
-							offsetExp = maxExperience - tempExperience;
+							offsetExp = shownExperience - tempExperience;
 							currentExperience = 0;
 						}
-						if (experience == maxExperience)
+						if (experience == shownExperience)
 						{
 							isDone = true;
 						}
@@ -452,7 +450,7 @@ public class scoreMenu : MonoBehaviour
 		int index = -1;
 		if (isDone)
 		{
-			index = GUILayout.SelectionGrid(index, bStrings, 3);
+			index = GUILayout.SelectionGrid(index, buttonLabels, 3);
 			if (index == 0)
 			{
 				MainMenu();
@@ -478,18 +476,18 @@ public class scoreMenu : MonoBehaviour
 				GUILayout.FlexibleSpace();
 				GUILayout.Label("exp multiplier");
 				GUILayout.Space(20);
-				GUILayout.Label(maxExpMultiplier.ToString("n1") + "x", GUILayout.MaxWidth(wi));
+				GUILayout.Label(shownExpMultiplier.ToString("n1") + "x", GUILayout.MaxWidth(valueWidth));
 				GUILayout.EndHorizontal();
 			}
 			else if (mode == "RainbowDash")
 			{
 				drawLine("gold collected", goldStarC);
 				drawLine("red collected", redStarC);
-				drawLine("purple collected", maxPurple);
-				drawLine("blue collected", maxBlue);
-				drawLine("green collected", maxGreen);
+				drawLine("purple collected", shownPurple);
+				drawLine("blue collected", shownBlue);
+				drawLine("green collected", shownGreen);
 			}
-		drawLine("experience", maxExperience);
+		drawLine("experience", shownExperience);
 		GUILayout.EndScrollView();
 		float width = windowRect.width - 120;
 		// This is the fraction of the current level filled. For example, 500 of 4000 fills 12.5%
@@ -530,7 +528,7 @@ public class scoreMenu : MonoBehaviour
 		GUILayout.Space(20);
 		// "n0" rounds to a whole number with group separators, which hides the fractions during
 		// the count-up.
-		GUILayout.Label(value.ToString("n0"), GUILayout.MaxWidth(wi));
+		GUILayout.Label(value.ToString("n0"), GUILayout.MaxWidth(valueWidth));
 		GUILayout.EndHorizontal();
 	}
 }

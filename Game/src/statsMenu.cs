@@ -10,7 +10,7 @@ public class statsMenu : MonoBehaviour {
 	
 	private Rect windowRect;
 	private Vector2 scrollPosition;
-	private float wi;
+	private float valueWidth;
 	private float level;
 	private float experience;
 	private float gamesPlayed;
@@ -46,7 +46,7 @@ public class statsMenu : MonoBehaviour {
 		
 		windowRect = new Rect(Screen.width / 2 - width / 2f, Screen.height / 2 - height / 2f, width, height);
 		// Caps the value column at half the window less 50, e.g. 450 for a 1000-wide window.
-		wi = windowRect.width / 2f - 50f;
+		valueWidth = windowRect.width / 2f - 50f;
 	}
 	
 	void OnGUI()
@@ -55,7 +55,7 @@ public class statsMenu : MonoBehaviour {
 		GUI.Window(0, windowRect, windowDraw, "Statistics");
 	}
 	
-	void windowDraw(int a)
+	void windowDraw(int id)
 	{
 		if(GUILayout.Button("Main Menu"))
 		{
@@ -86,7 +86,7 @@ public class statsMenu : MonoBehaviour {
 		GUILayout.Label( name );
 		GUILayout.Space(20);
 		// "n0" rounds to a whole number with group separators.
-		GUILayout.Label( value.ToString("n0"), GUILayout.MaxWidth(wi) );
+		GUILayout.Label( value.ToString("n0"), GUILayout.MaxWidth(valueWidth) );
 		GUILayout.EndHorizontal();
 	}
 }

@@ -9,7 +9,7 @@ public class textLookat : MonoBehaviour {
 
 	string type;
 	float t;
-	float n;	//camera move timer
+	float cameraMoveStart;
 
 	Vector3 originalRotation;
 	Vector3 startRotation;
@@ -35,11 +35,11 @@ public class textLookat : MonoBehaviour {
 			transform.eulerAngles = new Vector3(newX, newY, newZ);
 		}
 		if (cameraMoving == true) {
-			if ((Time.time-n) <= 1) {
+			if ((Time.time-cameraMoveStart) <= 1) {
 				// Slides the camera sideways for one second, then loads song selection.
-				Camera.main.transform.position = Vector3.Lerp (new Vector3(0,1,-10),new Vector3(22.5f,1,-10),Time.time-n);
+				Camera.main.transform.position = Vector3.Lerp (new Vector3(0,1,-10),new Vector3(22.5f,1,-10),Time.time-cameraMoveStart);
 			} else {
-				LoadGame("SongSelection");
+				LoadScene("SongSelection");
 			}
 		}
 	}
@@ -69,9 +69,9 @@ public class textLookat : MonoBehaviour {
 		transform.parent.GetComponent<AudioSource>().PlayOneShot(click);
 		if (type == "play"){
 			cameraMoving = true;
-			n = Time.time;
+			cameraMoveStart = Time.time;
 		} else if (type == "upgrades") {
-			LoadGame("UpgradeMenu");
+			LoadScene("UpgradeMenu");
 		} else if (type == "credits") {
 			print ("CREDITS NOT IMPLEMENTED");
 
@@ -79,7 +79,7 @@ public class textLookat : MonoBehaviour {
 			print ("Options not implemented");
 
 		} else if (type == "stats") {
-			LoadGame("StatsMenu");
+			LoadScene("StatsMenu");
 
 		} else if (type == "quit") {
 			Application.Quit();
@@ -87,7 +87,7 @@ public class textLookat : MonoBehaviour {
 		}
 	}
 
-	void LoadGame (string s){
+	void LoadScene (string s){
 		Application.LoadLevel (s);
 	}
 }
