@@ -18,9 +18,9 @@ public class frequencyTest : MonoBehaviour {
 	public Transform[] cubes;
 	public int baseNumber;
 	
-	unsafe void Start () {
+	void Start () {
 		FMOD.Factory.System_Create(ref system);
-		system.init(32, FMOD.INITFLAGS.NORMAL, (IntPtr) 0);
+		system.init(32, FMOD.INITFLAGS.NORMAL, IntPtr.Zero);
 		
 		startSong(PlayerPrefs.GetString("Song Path"));
 		
@@ -51,11 +51,11 @@ public class frequencyTest : MonoBehaviour {
 		
 		// Bar k reads curValues[baseNumber + k], so baseNumber plus the bar count must not exceed
 		// 8.
-		int g = baseNumber;
+		int band = baseNumber;
 		foreach(Transform cube in cubes)
 		{
-			cube.localScale = new Vector3(1, curValues[g] * 3, 1);
-			g++;
+			cube.localScale = new Vector3(1, curValues[band] * 3, 1);
+			band++;
 		}
 	}
 	

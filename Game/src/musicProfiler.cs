@@ -33,7 +33,7 @@ public class musicProfiler : MonoBehaviour
 	public FMOD.Channel	channel;				// current channel
 	
 	private uint		length;					// current song length in ms
-	private int			lengthSeconds;			// current song length in secondss
+	private int			lengthSeconds;			// current song length in seconds
 	private uint		pos;					// current song position in ms
 	
 	private int 		count;					// temp sample counting
@@ -165,23 +165,23 @@ public class musicProfiler : MonoBehaviour
 				// Speed is one track per song length, scaled by how loud this quarter second is
 				// against the song average. Example: a 200000 ms song at twice average intensity
 				// gives 1/200 * 2 = 0.01.
-				float fireworksSpeed = (1.0f / (length / 1000.0f) * ((float)seconds[second] / averageIntensity));
+				float speed = (1.0f / (length / 1000.0f) * ((float)seconds[second] / averageIntensity));
 
-				splineAnimator.speed = cameraSplineAnimator.speed = fireworks.speed = fireworksSpeed;
+				splineAnimator.speed = cameraSplineAnimator.speed = fireworks.speed = speed;
 			}
 
 			if (Input.GetMouseButtonDown(0))
 			{
 				Transform newBullet = Instantiate(bullet, Vector3.zero, bullet.rotation) as Transform;
 
-				SplineAnimator newBsa = newBullet.GetComponent<SplineAnimator>();
+				SplineAnimator bulletAnimator = newBullet.GetComponent<SplineAnimator>();
 
-				newBsa.spline = splineAnimator.spline;
-				newBsa.offSet = splineAnimator.passedTime;
-				newBsa.sideOffset = splineAnimator.sideOffset;
+				bulletAnimator.spline = splineAnimator.spline;
+				bulletAnimator.offSet = splineAnimator.passedTime;
+				bulletAnimator.sideOffset = splineAnimator.sideOffset;
 				// Bullets move at the speed of the loudest quarter second plus 20%, so they always
 				// outrun the ship.
-				newBsa.speed = (1.0f / (length / 1000.0f) * (highestIntensity / averageIntensity) * 1.2f);
+				bulletAnimator.speed = (1.0f / (length / 1000.0f) * (highestIntensity / averageIntensity) * 1.2f);
 			}
 		}
 		else if (!initGame)
@@ -255,7 +255,7 @@ public class musicProfiler : MonoBehaviour
 					
 					// Divides by the running bin count, not by this band's size. Example: band 1
 					// ends at count 6.
-					average	/= (count);
+					average	/= count;
 					
 					curValues[k] = average;
 					
@@ -340,23 +340,23 @@ public class musicProfiler : MonoBehaviour
 				seed = rand.Next(0, 14);
 			}
 
-			Vector3 testPos = Vector3.zero;
+			Vector3 nodeOffset = Vector3.zero;
 
 			trackRotation = Vector3.zero;
 
 			switch (seed)
 			{
-				case 0:  testPos = new Vector3    (0f,		0f,		 1.0f);	trackRotation.z = 0.0f;	break;
-				case 1:  testPos = new Vector3    (0.25f,	0f,		 0.75f);	trackRotation.z = -30.0f;	break;
-				case 2:  testPos = new Vector3    (0.5f,	0f,		 0.5f);		trackRotation.z = -45.0f;	break;
-				case 3:  testPos = new Vector3    (-0.25f,	0f,		 0.75f);	trackRotation.z = 30.0f;	break;
-				case 4:  testPos = new Vector3    (-0.5f,	0f,		 0.5f);		trackRotation.z = 45.0f;	break;
-				case 5:  testPos = new Vector3    (0f,		0.5f,	 0.5f);		trackRotation.z = 0.0f;	break;
-				case 6:  testPos = new Vector3    (0f,		-0.5f,	 0.5f);		trackRotation.z = 0.0f;	break;
-				case 7:  testPos = new Vector3    (0.25f,	0.25f,	 0.5f);		trackRotation.z = 30.0f;	break;
-				case 8:  testPos = new Vector3    (-0.25f,	0.25f,	 0.5f);		trackRotation.z = -30.0f;	break;
-				case 9:  testPos = new Vector3    (0.25f,	-0.25f,	 0.5f);		trackRotation.z = 30.0f;	break;
-				case 10: testPos = new Vector3	  (-0.25f,	-0.25f,	 0.5f);		trackRotation.z = -30.0f;	break;
+				case 0:  nodeOffset = new Vector3    (0f,		0f,		 1.0f);	trackRotation.z = 0.0f;	break;
+				case 1:  nodeOffset = new Vector3    (0.25f,	0f,		 0.75f);	trackRotation.z = -30.0f;	break;
+				case 2:  nodeOffset = new Vector3    (0.5f,	0f,		 0.5f);		trackRotation.z = -45.0f;	break;
+				case 3:  nodeOffset = new Vector3    (-0.25f,	0f,		 0.75f);	trackRotation.z = 30.0f;	break;
+				case 4:  nodeOffset = new Vector3    (-0.5f,	0f,		 0.5f);		trackRotation.z = 45.0f;	break;
+				case 5:  nodeOffset = new Vector3    (0f,		0.5f,	 0.5f);		trackRotation.z = 0.0f;	break;
+				case 6:  nodeOffset = new Vector3    (0f,		-0.5f,	 0.5f);		trackRotation.z = 0.0f;	break;
+				case 7:  nodeOffset = new Vector3    (0.25f,	0.25f,	 0.5f);		trackRotation.z = 30.0f;	break;
+				case 8:  nodeOffset = new Vector3    (-0.25f,	0.25f,	 0.5f);		trackRotation.z = -30.0f;	break;
+				case 9:  nodeOffset = new Vector3    (0.25f,	-0.25f,	 0.5f);		trackRotation.z = 30.0f;	break;
+				case 10: nodeOffset = new Vector3	  (-0.25f,	-0.25f,	 0.5f);		trackRotation.z = -30.0f;	break;
 				// Queues a four-node twist; no node is placed this frame, and the queue is emptied
 				// in later frames.
 				case 11: int twist = rand.Next (0, 2);	if (twist == 0) // right
@@ -410,9 +410,9 @@ public class musicProfiler : MonoBehaviour
 			}
 
 			// Shape offsets are unit-scale and are stretched to segmentLength.
-			testPos *= segmentLength;
+			nodeOffset *= segmentLength;
 
-			nodePosition += testPos;
+			nodePosition += nodeOffset;
 
 			GameObject newNode		= spline.AddSplineNode();
 			newNode.transform.position = nodePosition;
@@ -421,9 +421,9 @@ public class musicProfiler : MonoBehaviour
 		else
 		{
 			// Places the next queued multi-node shape node, relative to the previous one.
-			Vector3 testPos = (Vector3)nodes[0] * segmentLength;
+			Vector3 nodeOffset = (Vector3)nodes[0] * segmentLength;
 			
-			nodePosition += testPos;
+			nodePosition += nodeOffset;
 			
 			GameObject newNode = spline.AddSplineNode();
 			newNode.transform.position = nodePosition;
@@ -452,14 +452,14 @@ public class musicProfiler : MonoBehaviour
 			{
 				Transform newScenery = Instantiate (starScenery, Vector3.zero, new Quaternion(0.0f, 0.0f, 0.0f, 0.0f)) as Transform;
 				
-				SplineAnimator newSpa = newScenery.GetComponent<SplineAnimator>();
+				SplineAnimator sceneryAnimator = newScenery.GetComponent<SplineAnimator>();
 				starScenery ss = newScenery.GetChild(0).GetComponent<starScenery>();
 	
 				ss.mesh = transform.GetComponent<MeshRenderer>();
 				
-				newSpa.spline = spline;
+				sceneryAnimator.spline = spline;
 				// Spreads 20 pieces at 5% steps, from 5% to 100% of the track.
-				newSpa.passedTime = (trackLength * distanceFromEnd) / trackLength;
+				sceneryAnimator.passedTime = (trackLength * distanceFromEnd) / trackLength;
 	
 				starSceneryList.Add(newScenery);
 	
@@ -475,12 +475,12 @@ public class musicProfiler : MonoBehaviour
 		// disabled with their pose kept.
 		foreach (Transform scenery in starSceneryList)
 		{
-			SplineAnimator newSpa = scenery.GetComponent<SplineAnimator>();
+			SplineAnimator sceneryAnimator = scenery.GetComponent<SplineAnimator>();
 			
 			Vector3 tempPos = scenery.position;
 			Quaternion tempRot = scenery.rotation;
 			
-			newSpa.enabled = false;
+			sceneryAnimator.enabled = false;
 			
 			scenery.position = tempPos;
 			scenery.rotation = tempRot;
@@ -495,7 +495,7 @@ public class musicProfiler : MonoBehaviour
 	{
 		status = "Placing stars...";
 
-		float tempXpos = GetXPos();
+		float batchXPos = GetXPos();
 
 		// Places up to 101 stars per frame, 3 to 6 units apart, stopping 20 units from the track
 		// end.
@@ -513,7 +513,7 @@ public class musicProfiler : MonoBehaviour
 			
 			splinePosition = trackPosition / trackLength;
 
-			float tempXpos2 = GetXPos();
+			float xPos = GetXPos();
 
 			if (!rainbowDash)
 			{
@@ -532,13 +532,13 @@ public class musicProfiler : MonoBehaviour
 					redStarCount++;
 
 					// A red star never shares the lane chosen at the start of this frame's batch.
-					while (tempXpos2 == tempXpos)
+					while (xPos == batchXPos)
 					{
-						tempXpos2 = GetXPos();
+						xPos = GetXPos();
 					}
 				}
 
-				SpawnStar(starType, tempXpos2, false);
+				SpawnStar(starType, xPos, false);
 			}
 			else if (rainbowDash)
 			{
@@ -553,7 +553,7 @@ public class musicProfiler : MonoBehaviour
 				else if (getStarType < 80) starType = 3;
 				else if (getStarType < 100) starType = 4;
 				
-				SpawnStar(starType, tempXpos2, true);
+				SpawnStar(starType, xPos, true);
 			}
 			
 			starCooldown--;
@@ -570,12 +570,12 @@ public class musicProfiler : MonoBehaviour
 		{
 			Transform star = (Transform)starList[i];
 
-			SplineAnimator spa = star.GetComponent<SplineAnimator>();
+			SplineAnimator starAnimator = star.GetComponent<SplineAnimator>();
 			
 			Vector3 tempPos = star.position;
 			Quaternion tempRot = star.rotation;
 			
-			spa.enabled = false;
+			starAnimator.enabled = false;
 			
 			star.position = tempPos;
 			star.rotation = tempRot;
@@ -611,11 +611,11 @@ public class musicProfiler : MonoBehaviour
 		if (!rainbowDash) star = Instantiate (stars[StarID], Vector3.zero, new Quaternion(0.0f, 0.0f, 0.0f, 0.0f)) as Transform;
 		else if (rainbowDash) star = Instantiate (starsRD[StarID], Vector3.zero, new Quaternion(0.0f, 0.0f, 0.0f, 0.0f)) as Transform;
 		
-		SplineAnimator spa = star.GetComponent<SplineAnimator>();
+		SplineAnimator starAnimator = star.GetComponent<SplineAnimator>();
 		
-		spa.spline = spline;
-		spa.passedTime = splinePosition;
-		spa.sideOffset = xPos;
+		starAnimator.spline = spline;
+		starAnimator.passedTime = splinePosition;
+		starAnimator.sideOffset = xPos;
 	
 		starList.Add(star);
 	}

@@ -10,8 +10,8 @@ public class trackColorChanger : MonoBehaviour {
 	ArrayList colorThresh;
 	musicProfiler music;
 	public MeshRenderer mesh;
-	Transform camera1;
-	Transform camera2;
+	Transform mainCamera;
+	Transform splineCamera;
 	Color currentColor;
 	Color nextColor;
 	float now;
@@ -24,8 +24,8 @@ public class trackColorChanger : MonoBehaviour {
 	void Start () {
 		music = transform.GetComponent<musicProfiler>();
 		mesh = transform.GetComponent<MeshRenderer>();
-		camera1 = GameObject.FindGameObjectWithTag("MainCamera").transform;
-		camera2 = GameObject.FindGameObjectWithTag("SplineCamera").transform;
+		mainCamera = GameObject.FindGameObjectWithTag("MainCamera").transform;
+		splineCamera = GameObject.FindGameObjectWithTag("SplineCamera").transform;
 		colorThresh = new ArrayList();
 		// Thresholds split 0..highestIntensity+0.1 into six equal bands; for a peak of 5.9, c is 6
 		// and bands start at 1, 2, 3, 4, 5. The +0.1 keeps the peak inside the top band.
@@ -37,8 +37,8 @@ public class trackColorChanger : MonoBehaviour {
 		colorThresh.Add(c/6*5);
 
 		currentFov = 45;
-		camera1.camera.fieldOfView = 45;
-		camera2.camera.fieldOfView = 45;
+		mainCamera.camera.fieldOfView = 45;
+		splineCamera.camera.fieldOfView = 45;
 	}
 
 	void Update () {
@@ -51,8 +51,8 @@ public class trackColorChanger : MonoBehaviour {
 			return;
 		}
 
-		float l = (float)music.seconds[intArrayIndex];
-		if (l >= (float)colorThresh[4]) {
+		float intensity = (float)music.seconds[intArrayIndex];
+		if (intensity >= (float)colorThresh[4]) {
 			// A new target is taken only after the previous one-second blend has finished, so a
 			// band change mid-blend waits.
 			if (colorUpdate){
@@ -61,28 +61,28 @@ public class trackColorChanger : MonoBehaviour {
 				nowUpdate = true;
 				colorUpdate = false;
 			}
-		}else if (l >= (float)colorThresh[3]) {
+		}else if (intensity >= (float)colorThresh[3]) {
 			if (colorUpdate){
 				nextColor = colors[4];
 				nextFov = 45;
 				nowUpdate = true;
 				colorUpdate = false;
 			} 
-		}else if (l >= (float)colorThresh[2]) {
+		}else if (intensity >= (float)colorThresh[2]) {
 			if (colorUpdate){
 				nextColor = colors[3];
 				nextFov = 42.5f;
 				nowUpdate = true;
 				colorUpdate = false;
 			}
-		}else if (l >= (float)colorThresh[1]) {
+		}else if (intensity >= (float)colorThresh[1]) {
 			if (colorUpdate){
 				nextColor = colors[2];
 				nextFov = 40;
 				nowUpdate = true;
 				colorUpdate = false;
 			}
-		}else if (l >= (float)colorThresh[0]){
+		}else if (intensity >= (float)colorThresh[0]){
 			if (colorUpdate){
 				nextColor = colors[1];
 				nextFov = 37.5f;
@@ -104,8 +104,8 @@ public class trackColorChanger : MonoBehaviour {
 		// The lerp factor is seconds since the target was set, so each blend takes one second and
 		// clamps at 1 afterwards.
 		mesh.material.color = Color.Lerp(currentColor,nextColor,Time.time-now);
-		camera1.camera.fieldOfView = Mathf.Lerp(currentFov, nextFov, Time.time-now);
-		camera2.camera.fieldOfView = Mathf.Lerp(currentFov, nextFov, Time.time-now);
+		mainCamera.camera.fieldOfView = Mathf.Lerp(currentFov, nextFov, Time.time-now);
+		splineCamera.camera.fieldOfView = Mathf.Lerp(currentFov, nextFov, Time.time-now);
 		// Committing the target as the new start value re-opens colorUpdate for the next sample.
 		if (Time.time-now >= 1 && colorUpdate == false) {
 			currentColor = nextColor;

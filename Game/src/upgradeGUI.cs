@@ -67,7 +67,7 @@ public class upgradeGUI : MonoBehaviour {
 		}
 	}
 	
-	void windowDraw (int a)
+	void windowDraw (int id)
 	{
 		GUILayout.BeginHorizontal();
 		if(menu == 0)
@@ -160,7 +160,7 @@ public class upgradeGUI : MonoBehaviour {
 		
 		Vector2 mousePos = Event.current.mousePosition;
         // Drawn last so the hovered control's tooltip sits above the rest, 15 px from the cursor.
-        GUI.Label( new Rect( mousePos.x + 15, Event.current.mousePosition.y + 15, 200, 200 ), GUI.tooltip );
+        GUI.Label( new Rect( mousePos.x + 15, mousePos.y + 15, 200, 200 ), GUI.tooltip );
 	}
 	
 	void shipViewMenu()
@@ -184,44 +184,44 @@ public class upgradeGUI : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Draws t boxes, green if owned, with price tooltips, then a buy button until level reaches t.
-	/// i is the first price index, so i + t must not exceed 4.
+	/// Draws levels boxes, green if owned, with price tooltips, then a buy button until level reaches
+	/// levels. priceIndex is the first price index, so priceIndex + levels must not exceed 4.
 	/// </summary>
-	void upgrades(int level, int id, int t, int i)
+	void upgrades(int level, int id, int levels, int priceIndex)
 	{
-		// The starting i and t are kept because the loops below advance both.
-		int z = i;
-		int y = t;
-		for(int x = 0; x < t; x++)
+		// The starting priceIndex and levels are kept because the loops below advance both.
+		int firstPriceIndex = priceIndex;
+		int maxLevel = levels;
+		for(int box = 0; box < levels; box++)
 		{
 			// Stops reading past the end of scale.
-			if(i <= 3)
+			if(priceIndex <= 3)
 			{
-				if(level >= x + 1)
+				if(level >= box + 1)
 				{
-					GUILayout.Label( new GUIContent(string.Empty, "Price: " + scale[i].ToString("n0")), green, GUILayout.Width(50), GUILayout.Height(35));
+					GUILayout.Label( new GUIContent(string.Empty, "Price: " + scale[priceIndex].ToString("n0")), green, GUILayout.Width(50), GUILayout.Height(35));
 					GUILayout.Space(10);
 				}
 				else
 				{
-					GUILayout.Label( new GUIContent(string.Empty, "Price: " + scale[i].ToString("n0")), red, GUILayout.Width(50), GUILayout.Height(35));
+					GUILayout.Label( new GUIContent(string.Empty, "Price: " + scale[priceIndex].ToString("n0")), red, GUILayout.Width(50), GUILayout.Height(35));
 					GUILayout.Space(10);
 				}
-				i += 1;
+				priceIndex += 1;
 			}
 		}
 		// Pads missing slots by 60 (50 box plus 10 space) so buttons line up across rows.
-		while( t < 4)
+		while( levels < 4)
 		{
 			GUILayout.Space(60);
-			t++;
+			levels++;
 		}
 		
-		if(level != y)
+		if(level != maxLevel)
 		{
-			if( GUILayout.Button("Upgrade to " + (level + 1) + " for: " + scale[level + z].ToString("n0")) )
+			if( GUILayout.Button("Upgrade to " + (level + 1) + " for: " + scale[level + firstPriceIndex].ToString("n0")) )
 			{
-				purchase(id, scale[level + z]);
+				purchase(id, scale[level + firstPriceIndex]);
 				GetComponent<AudioSource>().PlayOneShot(click);
 			}
 		}
